@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Evritro.IdentityModel.Extensions;
 
 namespace Evritro.IdentityModel
 {
@@ -33,6 +34,31 @@ namespace Evritro.IdentityModel
             }
 
             return merged;
+        }
+
+        /// <summary>
+        /// Adds the pair; a missing value throws ArgumentException naming the key, so a request
+        /// without a required field fails before anything is sent.
+        /// </summary>
+        public static void AddRequired(this IDictionary<string, string> parameters, string key, string value)
+        {
+            if (value.IsMissing())
+            {
+                throw new System.ArgumentException("A value is required for " + key, key);
+            }
+
+            parameters.Add(key, value);
+        }
+
+        /// <summary>
+        /// Adds the pair only when the value is present, so no blank field is sent.
+        /// </summary>
+        public static void AddOptional(this IDictionary<string, string> parameters, string key, string value)
+        {
+            if (value.IsPresent())
+            {
+                parameters.Add(key, value);
+            }
         }
 
         /// <summary>

@@ -172,7 +172,7 @@ namespace Evritro.IdentityModel.Extensions
             //!  It is the identity-context specific display name for the current token session.
             //!  It need not be referred to as "Full Name" or "Display Name," as those mean
             //!  very specific things in AD-land.
-            displayName = subject.Identity.Name;
+            displayName = subject.Identity?.Name;
             if (displayName.IsPresent())
             {
                 return displayName;
