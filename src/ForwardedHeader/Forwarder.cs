@@ -89,9 +89,9 @@ namespace Evritro.IdentityModel.ForwardedHeader
             }
 
 
-            // A token repeated with identical spelling fails the whole entry rather than letting
+            // A token repeated in any letter case fails the whole entry rather than letting
             // one value win.
-            var duplicates = found.GroupBy(x => x.Token).Where(g => g.Count() > 1).Select(x => x.Key).ToList();
+            var duplicates = found.GroupBy(x => x.Token, StringComparer.OrdinalIgnoreCase).Where(g => g.Count() > 1).Select(x => x.Key).ToList();
             if (duplicates.Any())
             {
                 throw new FormatException("Duplicate key-value pair found in fields " + string.Join(",", duplicates));

@@ -14,7 +14,7 @@ namespace System.Threading
         private readonly Func<Task<T>> _factory;
         private Lazy<Task<T>> _instance;
 
-        public AsyncLazy(Func<Task<T>> factory) 
+        public AsyncLazy(Func<Task<T>> factory) : base(factory)
         {
             _mutex = new object();
             // The wrapped delegate is stored so each replacement Lazy also retries on failure.
