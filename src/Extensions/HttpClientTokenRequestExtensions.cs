@@ -47,9 +47,8 @@ namespace Evritro.IdentityModel.Extensions
             var forwarder = new DelegationTokenRequest(request);
 
             // The token is sent as a form field named "token" next to the delegation grant type.
-            var tokenParam = request.Token;
             forwarder.Parameters.AddRequired(OidcConstants.TokenRequest.GrantType, "urn:mps:oauth:grant-type:delegation");
-            forwarder.Parameters.AddRequired("token", tokenParam);
+            forwarder.Parameters.AddRequired("token", request.Token);
             forwarder.Parameters.AddOptional(OidcConstants.TokenRequest.Scope, request.Scope);
 
             return await client.RequestTokenAsync(forwarder, cancellationToken).ConfigureAwait(false);
@@ -65,7 +64,7 @@ namespace Evritro.IdentityModel.Extensions
         public static async Task<OtpTokenResponse> RequestCardRegistrationCodeAsync(this HttpMessageInvoker client, OtpTokenRequest request, CancellationToken cancellationToken = default(CancellationToken))
         {
             // The OTP fields are added to the clone, not to request.
-            var forwarder = request.Clone() as ProtocolRequest;
+            var forwarder = request.Clone();
 
             forwarder.Method = HttpMethod.Post;
             forwarder.Parameters.AddRequired("urn:mps:oauth:otp:provider", "card-registration");
@@ -133,7 +132,7 @@ namespace Evritro.IdentityModel.Extensions
         public static async Task<RevocationResponse> RequestClientRevocationAsync(this HttpMessageInvoker client, ClientRevocationRequest request, CancellationToken cancellationToken = new CancellationToken())
         {
             // The client id is read from SubjectId and sent under the client-id field name.
-            var forwarder = request.Clone() as ProtocolRequest;
+            var forwarder = request.Clone();
 
             forwarder.Method = HttpMethod.Post;
             forwarder.Parameters.AddRequired("urn:mps:revocation:client-id", request.SubjectId);
@@ -165,7 +164,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns><seealso cref="RevocationResponse"/> instance</returns>
         public static async Task<RevocationResponse> RequestUserRevocationAsync(this HttpMessageInvoker client, UserRevocationRequest request, CancellationToken cancellationToken = new CancellationToken())        
         {
-            var forwarder = request.Clone() as ProtocolRequest;
+            var forwarder = request.Clone();
 
             forwarder.Method = HttpMethod.Post;
             // The subject id field is added to the clone, not to request.
