@@ -15,7 +15,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetNetworkId(this ClaimsIdentity subject)
         {
-            return subject.Get("urn:mps:claim:network-id");
+            return subject.Get(PidConstants.ClaimTypes.NetworkId);
         }
 
         /// <summary>
@@ -25,7 +25,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetCustomerId(this ClaimsIdentity subject)
         {
-            return subject.Get("urn:mps:claim:customer-id");
+            return subject.Get(PidConstants.ClaimTypes.CustomerId);
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetReportingUserId(this ClaimsIdentity subject)
         {
-            return subject.Get("urn:mps:claim:reporting-user-id");
+            return subject.Get(PidConstants.ClaimTypes.ReportingUserId);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetReportingUserDomain(this ClaimsIdentity subject)
         {
-            return subject.Get("urn:mps:claim:reporting-user-domain");
+            return subject.Get(PidConstants.ClaimTypes.ReportingUserDomain);
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetUserReferenceId(this ClaimsIdentity subject)
         {
-            return subject.Get("urn:mps:claim:user-reference-id");
+            return subject.Get(PidConstants.ClaimTypes.UserReferenceId);
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Subject identifier or NULL if not found</returns>
         public static string GetSecureAssetId(this ClaimsIdentity subject)
         {
-            return subject.Get("urn:mps:claim:secure-asset-id");
+            return subject.Get(PidConstants.ClaimTypes.SecureAssetId);
         }
 
         /// <summary>
@@ -105,7 +105,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Home Directory or NULL if not found</returns>
         public static string GetHomeDirectory(this ClaimsIdentity subject)
         {
-            return subject.Get("home_directory");
+            return subject.Get(PidConstants.ClaimTypes.HomeDirectory);
         }
 
         /// <summary>
@@ -117,7 +117,7 @@ namespace Evritro.IdentityModel.Extensions
         {
             // The fallback claim is read only when the primary claim is absent. The ?? operator
             // tests for null only, so an empty primary value is returned as is.
-            return subject.Get("urn:mps:claim:user-data-privacy-region") ?? subject.Get("urn:mps:claim:user-fallback-data-privacy-region");
+            return subject.Get(PidConstants.ClaimTypes.DataPrivacyRegion) ?? subject.Get(PidConstants.ClaimTypes.FallbackDataPrivacyRegion);
         }
 
         /// <summary>
@@ -128,7 +128,7 @@ namespace Evritro.IdentityModel.Extensions
         public static string GetPreferredDisplayName(this ClaimsIdentity subject)
         {
             //! Token based preferred name
-            var displayName = subject.Get("urn:mps:claim:preferred_username");
+            var displayName = subject.Get(PidConstants.ClaimTypes.PreferredUsernameClaim);
             if (displayName.IsPresent())
             {
                 return displayName;

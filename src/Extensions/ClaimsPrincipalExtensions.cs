@@ -17,7 +17,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetNetworkId(this ClaimsPrincipal subject)
         {
-            return subject.Get("urn:mps:claim:network-id");
+            return subject.Get(PidConstants.ClaimTypes.NetworkId);
         }
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetCustomerId(this ClaimsPrincipal subject)
         {
-            return subject.Get("urn:mps:claim:customer-id");
+            return subject.Get(PidConstants.ClaimTypes.CustomerId);
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetReportingUserId(this ClaimsPrincipal subject)
         {
-            return subject.Get("urn:mps:claim:reporting-user-id");
+            return subject.Get(PidConstants.ClaimTypes.ReportingUserId);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetReportingUserDomain(this ClaimsPrincipal subject)
         {
-            return subject.Get("urn:mps:claim:reporting-user-domain");
+            return subject.Get(PidConstants.ClaimTypes.ReportingUserDomain);
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Identity code or NULL if not found</returns>
         public static string GetUserReferenceId(this ClaimsPrincipal subject)
         {
-            return subject.Get("urn:mps:claim:user-reference-id");
+            return subject.Get(PidConstants.ClaimTypes.UserReferenceId);
         }
 
         /// <summary>
@@ -67,7 +67,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Subject identifier or NULL if not found</returns>
         public static string GetSecureAssetId(this ClaimsPrincipal subject)
         {
-            return subject.Get("urn:mps:claim:secure-asset-id");
+            return subject.Get(PidConstants.ClaimTypes.SecureAssetId);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace Evritro.IdentityModel.Extensions
         /// <returns>Home Directory or NULL if not found</returns>
         public static string GetHomeDirectory(this ClaimsPrincipal subject)
         {
-            return subject.Get("home_directory");
+            return subject.Get(PidConstants.ClaimTypes.HomeDirectory);
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Evritro.IdentityModel.Extensions
         {
             // The fallback claim is read only when the primary claim is absent. An empty primary
             // value is returned as is, because ?? tests for null only.
-            return subject.Get("urn:mps:claim:user-data-privacy-region") ?? subject.Get("urn:mps:claim:user-fallback-data-privacy-region");
+            return subject.Get(PidConstants.ClaimTypes.DataPrivacyRegion) ?? subject.Get(PidConstants.ClaimTypes.FallbackDataPrivacyRegion);
         }
 
         /// <summary>
@@ -129,7 +129,7 @@ namespace Evritro.IdentityModel.Extensions
         public static string GetPreferredDisplayName(this ClaimsPrincipal subject)
         {
             //! Token based preferred name
-            var displayName = subject.Get("urn:mps:claim:preferred_username");
+            var displayName = subject.Get(PidConstants.ClaimTypes.PreferredUsernameClaim);
             if (displayName.IsPresent())
             {
                 return displayName;
@@ -196,7 +196,7 @@ namespace Evritro.IdentityModel.Extensions
         {
             // The claim may carry a prefix separated by colons. Only the last segment is parsed:
             // "urn:x:42" gives 42, and "42" with no colon gives 42 as well.
-            var value = subject.Get("urn:mps:claim:user-secure-asset-id");
+            var value = subject.Get(PidConstants.ClaimTypes.UserSecureAssetId);
             if (string.IsNullOrWhiteSpace(value))
             {
                 return null;

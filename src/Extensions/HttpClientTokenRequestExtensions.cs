@@ -25,7 +25,7 @@ namespace Evritro.IdentityModel.Extensions
             // Fields are added to the new request built from request, not to request itself.
             var forwarder = new DigestTokenRequest(request);
 
-            forwarder.Parameters.AddRequired(OidcConstants.TokenRequest.GrantType, "digest");
+            forwarder.Parameters.AddRequired(OidcConstants.TokenRequest.GrantType, PidConstants.GrantTypes.Digest);
             // AddOptional leaves scope out when it is empty, so no blank scope field is sent.
             forwarder.Parameters.AddOptional(OidcConstants.TokenRequest.Scope, request.Scope);
             
@@ -47,8 +47,8 @@ namespace Evritro.IdentityModel.Extensions
             var forwarder = new DelegationTokenRequest(request);
 
             // The token is sent as a form field named "token" next to the delegation grant type.
-            forwarder.Parameters.AddRequired(OidcConstants.TokenRequest.GrantType, "urn:mps:oauth:grant-type:delegation");
-            forwarder.Parameters.AddRequired("token", request.Token);
+            forwarder.Parameters.AddRequired(OidcConstants.TokenRequest.GrantType, PidConstants.GrantTypes.Delegation);
+            forwarder.Parameters.AddRequired(PidConstants.RequestKeys.Token, request.Token);
             forwarder.Parameters.AddOptional(OidcConstants.TokenRequest.Scope, request.Scope);
 
             return await client.RequestTokenAsync(forwarder, cancellationToken).ConfigureAwait(false);
@@ -67,9 +67,9 @@ namespace Evritro.IdentityModel.Extensions
             var forwarder = request.Clone();
 
             forwarder.Method = HttpMethod.Post;
-            forwarder.Parameters.AddRequired("urn:mps:oauth:otp:provider", "card-registration");
-            forwarder.Parameters.AddRequired("urn:mps:oauth:otp:type", "totp");
-            forwarder.Parameters.AddRequired("urn:mps:oauth:otp:secret", request.Secret);
+            forwarder.Parameters.AddRequired(PidConstants.RequestKeys.OtpProvider, PidConstants.OtpProviderTypes.CardRegistration);
+            forwarder.Parameters.AddRequired(PidConstants.RequestKeys.OtpType, "totp");
+            forwarder.Parameters.AddRequired(PidConstants.RequestKeys.OtpSecret, request.Secret);
 
             // Prepare builds the form body and client credentials from Parameters, so every
             // parameter has to be added before this call.
@@ -102,7 +102,7 @@ namespace Evritro.IdentityModel.Extensions
             var forwarder = new OtpClaimRequest(request);
 
             forwarder.Method = HttpMethod.Post;
-            forwarder.Parameters.AddRequired("token", request.Token);
+            forwarder.Parameters.AddRequired(PidConstants.RequestKeys.Token, request.Token);
 
             // Must follow the last parameter change, because Prepare builds the body from
             // Parameters.
@@ -135,7 +135,7 @@ namespace Evritro.IdentityModel.Extensions
             var forwarder = request.Clone();
 
             forwarder.Method = HttpMethod.Post;
-            forwarder.Parameters.AddRequired("urn:mps:revocation:client-id", request.SubjectId);
+            forwarder.Parameters.AddRequired(PidConstants.RequestKeys.RevocationClientId, request.SubjectId);
 
             // Must follow the last parameter change, because Prepare builds the body from
             // Parameters.
@@ -168,7 +168,7 @@ namespace Evritro.IdentityModel.Extensions
 
             forwarder.Method = HttpMethod.Post;
             // The subject id field is added to the clone, not to request.
-            forwarder.Parameters.AddRequired("urn:mps:revocation:subject-id", request.SubjectId);
+            forwarder.Parameters.AddRequired(PidConstants.RequestKeys.RevocationSubjectId, request.SubjectId);
 
             // Must follow the last parameter change, because Prepare builds the body from
             // Parameters.
