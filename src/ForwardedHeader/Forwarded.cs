@@ -98,7 +98,7 @@ namespace Evritro.IdentityModel.ForwardedHeader
                 // commas inside it do not split it. Doubled "" inside such a value are kept as
                 // they are. Any other value runs to the next comma and keeps trailing spaces.
                 var regex = new Regex(@"
-                        # Parse CVS line. Capture next value in named group: 'val'
+                        # Parse CSV line. Capture next value in named group: 'val'
                         \s*                      # Ignore leading whitespace.
                         (?:                      # Group of value alternatives.
                           ""                     # Either a double quoted string,
